@@ -1,0 +1,64 @@
+using System;
+using System.Threading;
+
+namespace QuataVik
+{
+    public class SingleLock
+    {
+        public SingleLock()
+        {
+        }
+
+        /// <summary>
+        /// True only when this call creates the named mutex. False when the name already exists or
+        /// access to it is denied.
+        /// </summary>
+        public bool Lock(string name)
+        {
+            bool is_exit = true;
+            try {
+                _mutex = Mutex.OpenExisting(name);
+            } catch(WaitHandleCannotBeOpenedException e) {
+                is_exit = false;
+            } catch(UnauthorizedAccessException e) {
+                return false;
+            }
+
+            // An existing mutex means another instance holds the name; the opened handle served
+            // only for this check.
+            if (is_exit) {
+                _mutex.Dispose();
+                _mutex = null;
+
+                return false;
+            }
+
+            try {
+                _mutex = new Mutex(initiallyOwned: true,
+                                  name: name);
+            } catch(Exception e) {
+                _mutex.Dispose();
+                _mutex = null;
+
+                return false;
+            }
+
+            _mutex.WaitOne();
+            
+            return true;
+        }
+
+        /// <summary>
+        /// ReleaseMutex must run on the thread that called Lock.
+        /// </summary>
+        public void Unlock()
+        {
+            if (_mutex != null) {
+                _mutex.ReleaseMutex();
+                _mutex = null;
+            }
+        }
+
+        private Mutex _mutex;
+    }
+}
