@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Text;
 using QuataVik;
+using Exception = System.Exception;
 
 namespace QuataVik
 {

@@ -341,6 +341,44 @@ namespace QuataVik
         }
 
         /// <summary>
+        /// Pairs an Outlook folder with its server folder and hooks the folder's handlers once.
+        /// Null without a folder.
+        /// </summary>
+        private HolderData CreateFolderFromFolder(MAPIFolder folder, Folder serverFolder)
+        {
+            if (folder == null)
+            {
+                return null;
+            }
+
+            HolderData holderData = new HolderData();
+            holderData._FolderFromOutlook = folder;
+            holderData._ItemsFromOutlook = folder.Items;
+            holderData._FolderFromServer = serverFolder;
+
+            // 先移除再添加，保证每个事件只挂一次
+            holderData._ItemsFromOutlook.ItemAdd -= ItemAddEvent;
+            holderData._ItemsFromOutlook.ItemAdd += ItemAddEvent;
+            ((Microsoft.Office.Interop.Outlook.Folder)folder).BeforeItemMove -= BeforeItemRemove;
+            ((Microsoft.Office.Interop.Outlook.Folder)folder).BeforeItemMove += BeforeItemRemove;
+            folder.Folders.FolderAdd -= FolderAddEvent;
+            folder.Folders.FolderAdd += FolderAddEvent;
+            return holderData;
+        }
+
+        /// <summary>
+        /// Finds or creates the shared folder named after the server folder in the account's
+        /// store.
+        /// </summary>
+        private HolderData CreateFolderFromInformation(string folderName, string ownerEmail, Folder serverFolder)
+        {
+            MAPIFolder folder = null;
+            OutlookUtil.RefreshFolder(ref folder, FormatInformation(folderName, ownerEmail, serverFolder.folderId),
+                OlItemType.olAppointmentItem, OlDefaultFolders.olFolderCalendar);
+            return CreateFolderFromFolder(folder, serverFolder);
+        }
+
+        /// <summary>
         /// Deletes any subfolder the user creates, so no nested folders exist under the add-in's
         /// folders.
         /// </summary>

@@ -51,7 +51,7 @@ namespace QuataVik
         public override void ClearSyncData()
         {
             List<MAPIFolder> willRemovedMapiFolders = new List<MAPIFolder>();
-            foreach (Folder store in Globals.ThisAddIn.Application.Session.Folders)
+            foreach (Microsoft.Office.Interop.Outlook.Folder store in Globals.ThisAddIn.Application.Session.Folders)
             {
                 try
                 {
@@ -77,7 +77,7 @@ namespace QuataVik
             
             // Folders are collected first and emptied afterwards so the store's Folders collection
             // is not walked while items are being removed.
-            foreach (Folder folder in willRemovedMapiFolders)
+            foreach (Microsoft.Office.Interop.Outlook.Folder folder in willRemovedMapiFolders)
             {
                 try
                 {
@@ -451,6 +451,30 @@ namespace QuataVik
                 }
             }
 
+        }
+
+        /// <summary>
+        /// Finds or creates the account's contact folder; the handlers are hooked once for each
+        /// folder found.
+        /// </summary>
+        private void RefreshContactFolder()
+        {
+            if (!string.IsNullOrEmpty(Globals.ThisAddIn.GlobalData.UserName))
+            {
+                bool isRemoved = OutlookUtil.FolderItemIsRemoved(ref _contactFolder);
+                if (isRemoved)
+                {
+                    OutlookUtil.RefreshFolder(ref _contactFolder,
+                        string.Format("MinonoContact[{0}]", Globals.ThisAddIn.GlobalData.UserName),
+                        OlItemType.olContactItem,
+                        OlDefaultFolders.olFolderContacts);
+
+                    _contactItems = _contactFolder.Items;
+                    _contactItems.ItemAdd += ItemAddEvent;
+                    ((Microsoft.Office.Interop.Outlook.Folder)_contactFolder).BeforeItemMove += BeforeItemRemove;
+                    _contactFolder.Folders.FolderAdd += FolderAddEvent;
+                }
+            }
         }
 
         /// <summary>

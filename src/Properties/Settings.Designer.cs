@@ -12,5 +12,14 @@ namespace QuataVik.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool EnvTest {
+            get {
+                return ((bool)(this["EnvTest"]));
+            }
+        }
     }
 }
