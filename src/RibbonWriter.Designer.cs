@@ -102,3 +102,14 @@ namespace QuataVik
         internal Microsoft.Office.Tools.Ribbon.RibbonDropDown alterMailListDropDown;
     }
 }
+
+namespace QuataVik
+{
+    partial class ThisRibbonCollection
+    {
+        internal RibbonWriter RibbonWriter
+        {
+            get { return this.GetRibbon<RibbonWriter>(); }
+        }
+    }
+}

@@ -72,7 +72,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public dynamic CreateItem(OlItemType itemType)
         {
-            return OutlookItem.Create(itemType, Session.GetDefaultFolder(OlDefaultFolders.olFolderDrafts));
+            OlDefaultFolders folder = itemType == OlItemType.olAppointmentItem ? OlDefaultFolders.olFolderCalendar
+                : itemType == OlItemType.olContactItem ? OlDefaultFolders.olFolderContacts : OlDefaultFolders.olFolderDrafts;
+            return OutlookItem.Create(itemType, Session.GetDefaultFolder(folder));
         }
 
         private readonly Explorer _explorer = new Explorer();
