@@ -8,7 +8,7 @@ namespace QuataVik
 {
     public partial class RibbonWriter
     {
-        private List<String> _alterMailList;
+        private List<String> _alterMailList = new List<String>();
 
         #region 事件处理 Events handler
         private void RibbonWriter_Load(object sender, RibbonUIEventArgs e)

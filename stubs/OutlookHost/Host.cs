@@ -29,7 +29,7 @@ namespace OutlookHost
             "  list FOLDER | add-contact FOLDER name;email;mobile | add-distlist FOLDER name\n" +
             "  edit-contact FOLDER name field=value | add-appointment FOLDER subject;start;end\n" +
             "  move-appointment FOLDER subject start | delete FOLDER name-or-subject\n" +
-            "  dialog | set NAME text | press NAME-or-text | pick NAME INDEX[,INDEX] | sleep SECONDS | quit\n" +
+            "  dialog | set NAME text | press NAME-or-text | pick NAME INDEX[,INDEX] | sleep SECONDS | start-again | quit\n" +
             "  (start, end: yyyy-MM-dd HH:mm; FOLDER: a folder's name or the start of it)";
 
         public Host(string account, bool exchange)
@@ -217,6 +217,9 @@ namespace OutlookHost
                 case "quit":
                     Explorer.Close();
                     return;
+                case "start-again":
+                    StartAgain();
+                    return;
                 case "help":
                     Print(Help);
                     return;
@@ -299,6 +302,27 @@ namespace OutlookHost
                     }
             }
             Print("unknown command: " + line + "\n" + Help);
+        }
+
+        /// <summary>
+        /// Loads the add-in once more while it runs, in an application domain of its own as VSTO
+        /// loads add-ins, with an Outlook of its own, and tells whether that copy started.
+        /// </summary>
+        private void StartAgain()
+        {
+            AppDomain domain = AppDomain.CreateDomain("second start", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.SetData("account", Account);
+            domain.DoCallBack(LoadInDomain);
+            Print((string)domain.GetData("result"));
+            AppDomain.Unload(domain);
+        }
+
+        private static void LoadInDomain()
+        {
+            var host = new Host((string)AppDomain.CurrentDomain.GetData("account"), false);
+            host.Load();
+            object dataModel = host._addIn == null ? null : host._addIn.GetType().GetProperty("GlobalData").GetValue(host._addIn);
+            AppDomain.CurrentDomain.SetData("result", dataModel == null ? "second start: the add-in started nothing" : "second start: the add-in started again");
         }
 
         /// <summary>Outlook's shutdown: compose windows close, then the add-in's Shutdown runs.</summary>
@@ -420,6 +444,15 @@ namespace OutlookHost
         /// <summary>The windows show what the ribbon controls hold now.</summary>
         private void RefreshWindows()
         {
+            // What else shows on the desktop, such as the add-in's tray notices.
+            foreach (Form other in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible && !f.Modal && !_windows.ContainsKey(f)).ToList())
+            {
+                if (_shown.Add(other))
+                {
+                    Print("notice: " + other.Text);
+                }
+            }
+            _shown.RemoveWhere(f => !f.Visible);
             foreach (Form window in _windows.Keys)
             {
                 foreach (System.Windows.Forms.Control control in AllControls(window).Where(c => c.Tag is RibbonControl))
@@ -648,6 +681,7 @@ namespace OutlookHost
         private Dictionary<Type, string[]> _ribbonTypes = new Dictionary<Type, string[]>();
         private readonly Dictionary<Form, List<RibbonBase>> _windows = new Dictionary<Form, List<RibbonBase>>();
         private readonly StringBuilder _transcript = new StringBuilder();
+        private readonly HashSet<Form> _shown = new HashSet<Form>();
     }
 
     public static class Program
