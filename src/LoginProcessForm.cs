@@ -26,6 +26,9 @@ namespace QuataVik
             Globals.ThisAddIn.GlobalData.UserName = userName;
             Globals.ThisAddIn.GlobalData.Password = password;
 
+            // 先创建窗口句柄：应答可能在对话框显示之前到达，没有句柄的窗体会丢掉它
+            this.CreateHandle();
+
             this.SessionId = sessionId;
             if (!string.IsNullOrEmpty(sessionId))
             {

@@ -50,6 +50,12 @@ namespace OutlookHost
         public Application Outlook { get; private set; }
         public Form Explorer { get; private set; }
 
+        /// <summary>The add-in object the host loaded.</summary>
+        public object AddIn
+        {
+            get { return _addIn; }
+        }
+
         /// <summary>Every line the host has printed.</summary>
         public string Transcript
         {
@@ -310,7 +316,7 @@ namespace OutlookHost
         /// </summary>
         private void StartAgain()
         {
-            AppDomain domain = AppDomain.CreateDomain("second start", null, AppDomain.CurrentDomain.SetupInformation);
+            AppDomain domain = AppDomain.CreateDomain("second start", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(typeof(Host).Assembly.Location) });
             domain.SetData("account", Account);
             domain.DoCallBack(LoadInDomain);
             Print((string)domain.GetData("result"));
