@@ -118,7 +118,7 @@ namespace Helper
             string pipeName = args.Length > 1 ? args[1] : "QuataVik";
             var program = new Program(dataPath);
             string directory = Environment.GetEnvironmentVariable("KERNEL32_PIPE_DIR");
-            string socketPath = Path.Combine(string.IsNullOrEmpty(directory) ? "/tmp" : directory, pipeName);
+            string socketPath = Path.Combine(string.IsNullOrEmpty(directory) ? "/tmp" : directory, pipeName + ".pipe");
             var listenThread = new Thread(() => program.Listen(socketPath)) { IsBackground = true };
             listenThread.Start();
             program.Log("helper listening on {0}, data {1}", socketPath, program._dataPath);
@@ -157,10 +157,8 @@ namespace Helper
 
         private void Listen(string socketPath)
         {
-            if (File.Exists(socketPath))
-            {
-                File.Delete(socketPath);
-            }
+            // a socket left by an earlier run; File.Exists does not see sockets
+            File.Delete(socketPath);
             var listener = new UnixListener(socketPath);
             listener.Start();
             while (true)

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the named-pipe client calls of Windows' kernel32.dll that the add-in imports
- * (PipeNative), for Mono on Linux: a pipe \\.\pipe\NAME is the Unix socket NAME in the folder
+ * (PipeNative), for Mono on Linux: a pipe \\.\pipe\NAME is the Unix socket NAME.pipe in the folder
  * $KERNEL32_PIPE_DIR (default /tmp), which the helper stand-in listens on. A handle is the
  * socket's file descriptor; errors are kept per thread for GetLastError, with Windows' codes.
  */
@@ -37,7 +37,7 @@ static int socket_path(const char *name, struct sockaddr_un *address)
     const char *base = strrchr(name, '\\');
     memset(address, 0, sizeof(*address));
     address->sun_family = AF_UNIX;
-    return snprintf(address->sun_path, sizeof(address->sun_path), "%s/%s",
+    return snprintf(address->sun_path, sizeof(address->sun_path), "%s/%s.pipe",
                     dir && *dir ? dir : "/tmp", base ? base + 1 : name) < (int)sizeof(address->sun_path);
 }
 
