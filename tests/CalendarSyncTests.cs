@@ -5,6 +5,7 @@ using Xunit;
 
 namespace QuataVik.Tests
 {
+    /// <summary>Each pass syncs the next calendar folder in turn, so a few passes reach every folder.</summary>
     [Collection("host")]
     public class CalendarSyncTests
     {
@@ -26,26 +27,17 @@ namespace QuataVik.Tests
             return _fixture.HelperAccount["events"].Cast<JObject>().FirstOrDefault(e => (string)e["subject"] == subject);
         }
 
-        /// <summary>Each pass syncs the next folder in turn, so a few passes reach every folder.</summary>
-        private void SyncUntil(Func<bool> condition, string what)
-        {
-            for (int pass = 0; pass < 6 && !condition(); pass++)
-            {
-                _fixture.SyncPass("_calendarSync");
-            }
-            HostFixture.WaitFor(condition, what);
-        }
 
         [Fact]
         public void SyncPassesBringTheDefaultAndSharedEventsAndDropTheSharedFolder()
         {
-            SyncUntil(() => Outlook("Calendar").Contains("appointment Planning | 2027-01-11 10:00 | 2027-01-11 11:00 | Room 1 | rid=EVENT-PLANNING")
+            _fixture.SyncUntil("_calendarSync", 6, () => Outlook("Calendar").Contains("appointment Planning | 2027-01-11 10:00 | 2027-01-11 11:00 | Room 1 | rid=EVENT-PLANNING")
                 && _fixture.Folder("Minono_Team[alice@minono.example_team]") != null
                 && Outlook("Minono_Team").Contains("appointment Team lunch | 2027-01-12 12:00 | 2027-01-12 13:00 | Canteen | rid=EVENT-TEAM-LUNCH"), "both events in Outlook");
             Assert.DoesNotContain("Team lunch", Outlook("Calendar"));
 
             _fixture.Operator("folder-delete team");
-            SyncUntil(() => _fixture.Folder("Minono_Team") == null, "the shared folder removed");
+            _fixture.SyncUntil("_calendarSync", 6, () => _fixture.Folder("Minono_Team") == null, "the shared folder removed");
         }
 
         [Fact]
@@ -61,7 +53,7 @@ namespace QuataVik.Tests
             HostFixture.WaitFor(() => Outlook("Calendar").Contains("appointment Review | 2027-02-01 09:00 | 2027-02-01 10:00 |  | rid=" + itemId + " | action=0"), "Review's id in Outlook");
 
             Assert.Contains("moved appointment Review | 2027-02-02 09:00", _fixture.Host.Run("move-appointment Calendar Review 2027-02-02 09:00"));
-            SyncUntil(() => (DateTime)AtHelper("Review")["start"] == new DateTime(2027, 2, 2, 9, 0, 0), "the new time at the helper");
+            _fixture.SyncUntil("_calendarSync", 6, () => (DateTime)AtHelper("Review")["start"] == new DateTime(2027, 2, 2, 9, 0, 0), "the new time at the helper");
 
             _fixture.Host.Run("delete Calendar Review");
             HostFixture.WaitFor(() => AtHelper("Review") == null, "Review deleted at the helper");
@@ -71,7 +63,7 @@ namespace QuataVik.Tests
         public void EventsAddedAndChangedAtTheHelperReachOutlook()
         {
             _fixture.Operator("event-add default;Standup;2027-01-20 09:00;2027-01-20 09:15");
-            SyncUntil(() => Outlook("Calendar").Contains("appointment Standup | 2027-01-20 09:00 | 2027-01-20 09:15"), "Standup in Outlook");
+            _fixture.SyncUntil("_calendarSync", 6, () => Outlook("Calendar").Contains("appointment Standup | 2027-01-20 09:00 | 2027-01-20 09:15"), "Standup in Outlook");
 
             // a change is pushed to the subscription and downloaded at once
             _fixture.Operator("event-edit Standup location=Room 7");

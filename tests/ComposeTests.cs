@@ -22,7 +22,7 @@ namespace QuataVik.Tests
         {
             Run("set textBoxSearch " + term);
             Run("press buttonSearch");
-            HostFixture.WaitFor(() => Run("dialog").Contains("ListView listViewResult: 0: " + firstRow), "the search for " + term);
+            _fixture.WaitForDialog("ListView listViewResult: 0: " + firstRow);
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace QuataVik.Tests
             Run("new-mail");
             Run("click buttonContact");
             Run("press buttonSearch");
-            HostFixture.WaitFor(() => Run("dialog").Contains("Please enter a name or email address to search for."), "the refusal");
+            _fixture.WaitForDialog("Please enter a name or email address to search for.");
             Run("press OK");
             Run("press buttonOK");
             Run("close");

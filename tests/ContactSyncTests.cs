@@ -33,25 +33,17 @@ namespace QuataVik.Tests
             return _fixture.HelperAccount["contacts"].Cast<JObject>().FirstOrDefault(c => (string)c["name"] == name);
         }
 
-        private void SyncUntil(Func<bool> condition, string what)
-        {
-            for (int pass = 0; pass < 3 && !condition(); pass++)
-            {
-                _fixture.SyncPass("_contactSync");
-            }
-            HostFixture.WaitFor(condition, what);
-        }
 
         [Fact]
         public void SyncPassBringsTheHelpersContactsAndUploadsOutlooks()
         {
-            SyncUntil(() => Outlook().Contains("contact Erin Sun | erin@example.org | 13800000001"), "the helper's contacts in Outlook");
+            _fixture.SyncUntil("_contactSync", 3, () => Outlook().Contains("contact Erin Sun | erin@example.org | 13800000001"), "the helper's contacts in Outlook");
             string listing = Outlook();
             Assert.Contains("Email2Address=erin.sun@work.example.org | Business2TelephoneNumber=13800000002 | Birthday=1990-03-07 | CompanyName=Example Trading | JobTitle=Buyer | rid=contact-1", listing);
             Assert.Contains("contact Frank Ma | frank@example.org | 13800000003 | rid=contact-2", listing);
 
             _fixture.Host.Run("add-contact MinonoContact Hana Qi;hana@example.org;13900000001");
-            SyncUntil(() => AtHelper("Hana Qi") != null, "Hana at the helper");
+            _fixture.SyncUntil("_contactSync", 3, () => AtHelper("Hana Qi") != null, "Hana at the helper");
             Assert.Equal("13900000001", (string)AtHelper("Hana Qi")["mobile"]);
             // the helper's id is written back on the Outlook item
             HostFixture.WaitFor(() => Line("contact Hana Qi | hana@example.org | 13900000001 |").Contains("rid=" + (string)AtHelper("Hana Qi")["itemId"]), "Hana's id in Outlook");
@@ -61,7 +53,7 @@ namespace QuataVik.Tests
         public void EditMadeAfterTheSyncStampReachesTheHelper()
         {
             _fixture.Host.Run("add-contact MinonoContact Ivy Ke;ivy@example.org;13900000002");
-            SyncUntil(() => AtHelper("Ivy Ke") != null, "Ivy at the helper");
+            _fixture.SyncUntil("_contactSync", 3, () => AtHelper("Ivy Ke") != null, "Ivy at the helper");
             HostFixture.WaitFor(() => Line("contact Ivy Ke").Contains("rid=contact-"), "Ivy's id in Outlook");
 
             // a save within 30 seconds of the sync's stamp is the sync's own; this one is a minute later
@@ -72,14 +64,14 @@ namespace QuataVik.Tests
                 ivy.MobileTelephoneNumber = "13700000002";
                 ivy.Save();
             }));
-            SyncUntil(() => (string)AtHelper("Ivy Ke")["mobile"] == "13700000002", "Ivy's new number at the helper");
+            _fixture.SyncUntil("_contactSync", 3, () => (string)AtHelper("Ivy Ke")["mobile"] == "13700000002", "Ivy's new number at the helper");
         }
 
         [Fact]
         public void ContactDeletedInOutlookIsDeletedAtTheHelper()
         {
             _fixture.Host.Run("add-contact MinonoContact Jin Yu;jin@example.org;");
-            SyncUntil(() => AtHelper("Jin Yu") != null, "Jin at the helper");
+            _fixture.SyncUntil("_contactSync", 3, () => AtHelper("Jin Yu") != null, "Jin at the helper");
             HostFixture.WaitFor(() => Line("contact Jin Yu").Contains("rid=contact-"), "Jin's id in Outlook");
 
             _fixture.Host.Run("delete MinonoContact Jin Yu");
@@ -90,10 +82,10 @@ namespace QuataVik.Tests
         public void ContactsAddedAndDeletedAtTheHelperFollowInOutlook()
         {
             _fixture.Operator("contact-add Kai Ren;kai@example.org;13600000001");
-            SyncUntil(() => Line("contact Kai Ren | kai@example.org | 13600000001 |").Contains("rid=contact-"), "Kai in Outlook");
+            _fixture.SyncUntil("_contactSync", 3, () => Line("contact Kai Ren | kai@example.org | 13600000001 |").Contains("rid=contact-"), "Kai in Outlook");
 
             _fixture.Operator("contact-delete Kai Ren");
-            SyncUntil(() => !Outlook().Contains("Kai Ren"), "Kai gone from Outlook");
+            _fixture.SyncUntil("_contactSync", 3, () => !Outlook().Contains("Kai Ren"), "Kai gone from Outlook");
         }
 
         [Fact]

@@ -173,6 +173,21 @@ namespace QuataVik.Tests
             return unit;
         }
 
+        /// <summary>Sync passes, at most that many, until the condition holds.</summary>
+        public void SyncUntil(string unitField, int passes, Func<bool> condition, string what)
+        {
+            for (int pass = 0; pass < passes && !condition(); pass++)
+            {
+                SyncPass(unitField);
+            }
+            WaitFor(condition, what);
+        }
+
+        public void WaitForDialog(string text)
+        {
+            WaitFor(() => Host.Run("dialog").Contains(text), "a dialog showing " + text);
+        }
+
         public static void WaitFor(Func<bool> condition, string what, int seconds = 20)
         {
             var watch = Stopwatch.StartNew();

@@ -36,12 +36,12 @@ namespace QuataVik.Tests
             return Log.Substring(start);
         }
 
-        public void WaitForDialog(string text, int seen = 0)
+        public void WaitForDialog(string text)
         {
             HostFixture.WaitFor(() =>
             {
                 Say("dialog");
-                return HostFixture.Count(Log, text) > seen;
+                return Log.Contains(text);
             }, "a dialog showing " + text);
         }
 

@@ -21,25 +21,20 @@ namespace QuataVik.Tests
             return _fixture.Host.Run(command);
         }
 
-        private void WaitForDialog(string text)
-        {
-            HostFixture.WaitFor(() => Run("dialog").Contains(text), "a dialog showing " + text);
-        }
-
         [Fact]
         public void FeedbackUploadsTheZippedLogsWithTheText()
         {
             string feedback = Path.Combine(_fixture.Directory, "feedback");
             Run("click buttonSuggest");
             Run("press buttonSend");
-            WaitForDialog("Please write your feedback first.");
+            _fixture.WaitForDialog("Please write your feedback first.");
             Run("press OK");
             Assert.False(Directory.Exists(feedback));
 
             Run("set textBoxContent The calendar sync is slow.");
             Run("set textBoxContact 13912345678");
             Run("press buttonSend");
-            WaitForDialog("Thank you, your feedback has been sent.");
+            _fixture.WaitForDialog("Thank you, your feedback has been sent.");
             Run("press OK");
 
             string text = File.ReadAllText(Directory.GetFiles(feedback, "*.txt").Single());
@@ -53,14 +48,14 @@ namespace QuataVik.Tests
         {
             int notices = HostFixture.Count(_fixture.Host.Transcript, "notice: The update is installed.");
             Run("click buttonUpdate");
-            WaitForDialog("Faster sync of shared calendars.");
+            _fixture.WaitForDialog("Faster sync of shared calendars.");
             Assert.DoesNotContain("Notes of the installed version", Run("dialog"));
             Run("press Yes");
             HostFixture.WaitFor(() => HostFixture.Count(_fixture.Host.Transcript, "notice: The update is installed.") > notices, "the update's completion");
             Assert.Contains("updated to 1.1.0.0", _fixture.HelperLog);
 
             Run("click buttonUpdate");
-            WaitForDialog("You have the latest version.");
+            _fixture.WaitForDialog("You have the latest version.");
             Run("press OK");
         }
 

@@ -13,11 +13,6 @@ namespace QuataVik.Tests
             _fixture = fixture;
         }
 
-        private void WaitForDialog(string text)
-        {
-            HostFixture.WaitFor(() => _fixture.Host.Run("dialog").Contains(text), "a dialog showing " + text);
-        }
-
         private void SignedOut()
         {
             if (_fixture.AddIn.GlobalData.Logined)
@@ -54,7 +49,7 @@ namespace QuataVik.Tests
             _fixture.Host.Run("click buttonLogin");
             _fixture.Host.Run("set textBoxPassword wrong");
             _fixture.Host.Run("press buttonOK");
-            WaitForDialog("The account or password is wrong.");
+            _fixture.WaitForDialog("The account or password is wrong.");
             _fixture.Host.Run("press OK");
             _fixture.Host.Run("press buttonCancel");
 
@@ -69,7 +64,7 @@ namespace QuataVik.Tests
             int logins = HostFixture.Count(_fixture.HelperLog, "> Login");
             _fixture.Host.Run("click buttonLogin");
             _fixture.Host.Run("press buttonOK");
-            WaitForDialog("Please enter your account and password.");
+            _fixture.WaitForDialog("Please enter your account and password.");
             _fixture.Host.Run("press OK");
             _fixture.Host.Run("press buttonCancel");
             Assert.Equal(logins, HostFixture.Count(_fixture.HelperLog, "> Login"));

@@ -358,11 +358,7 @@ namespace Helper
                 case FunctionId.FunctionId_AddContact:
                     {
                         Contact contact = json.ToObject<AddContactRequest>().contact;
-                        contact.rid = _data.nextRid++;
-                        contact.itemId = "contact-" + contact.rid;
-                        data.contacts.Add(contact);
-                        Log("contact added by the add-in: {0} {1}", contact.itemId, contact.name);
-                        Changed(data, contacts: new ContactSubscribeAnswer { contactsWithInsert = new List<Contact> { contact } });
+                        AddContact(data, contact, "contact added by the add-in");
                         return new AddContactAnswer { packetId = packetId, rid = contact.rid, itemId = contact.itemId };
                     }
                 case FunctionId.FunctionId_UpdateContact:
@@ -486,6 +482,16 @@ namespace Helper
                 bitmap.Save(stream, ImageFormat.Png);
                 return Convert.ToBase64String(stream.ToArray());
             }
+        }
+
+        /// <summary>A new contact of the service: its ids, then the insert for the subscribers.</summary>
+        private void AddContact(AccountData data, Contact contact, string what)
+        {
+            contact.rid = _data.nextRid++;
+            contact.itemId = "contact-" + contact.rid;
+            data.contacts.Add(contact);
+            Log("{0}: {1} {2}", what, contact.itemId, contact.name);
+            Changed(data, contacts: new ContactSubscribeAnswer { contactsWithInsert = new List<Contact> { contact } });
         }
 
         private static QuataVik.Folder DefaultFolder(AccountData data)
@@ -659,11 +665,7 @@ namespace Helper
                 case "contact-add":
                     {
                         var contact = new Contact { name = parts[0], email = parts[1], mobile = parts.Length > 2 ? parts[2] : "", externs = new List<BadKeyValue>() };
-                        contact.rid = _data.nextRid++;
-                        contact.itemId = "contact-" + contact.rid;
-                        data.contacts.Add(contact);
-                        Changed(data, contacts: new ContactSubscribeAnswer { contactsWithInsert = new List<Contact> { contact } });
-                        Log("contact added: {0} {1}", contact.itemId, contact.name);
+                        AddContact(data, contact, "contact added");
                         break;
                     }
                 case "contact-edit":

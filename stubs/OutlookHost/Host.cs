@@ -358,6 +358,7 @@ namespace OutlookHost
             var window = new Form { Text = "Untitled - " + (item is MailItem ? "Message" : "Appointment"), ClientSize = new Size(620, 320) };
             var inspector = new Inspector(item);
             Outlook.Inspectors.Add(inspector);
+            window.Tag = inspector;
             var recipients = new TextBox { Name = "item", Multiline = true, ReadOnly = true, Dock = DockStyle.Fill };
             window.Controls.Add(recipients);
             window.FormClosed += (sender, e) =>
@@ -483,11 +484,10 @@ namespace OutlookHost
                         combo.SelectedIndex = dropDown.SelectedItemIndex < combo.Items.Count ? dropDown.SelectedItemIndex : -1;
                     }
                 }
-                var item = window.Controls["item"] as TextBox;
-                if (item != null && Outlook.Inspectors.Count != 0)
+                var inspector = window.Tag as Inspector;
+                if (inspector != null)
                 {
-                    Inspector inspector = Outlook.Inspectors.FirstOrDefault(i => window.Text.EndsWith(i.CurrentItem is MailItem ? "Message" : "Appointment"));
-                    item.Text = inspector == null ? "" : RecipientsText(inspector.CurrentItem).Replace("\n", Environment.NewLine);
+                    window.Controls["item"].Text = RecipientsText(inspector.CurrentItem).Replace("\n", Environment.NewLine);
                 }
             }
         }
