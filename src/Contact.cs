@@ -80,7 +80,7 @@ namespace QuataVik
 
         public ulong rid { get; set; }
         /// <summary>
-        /// Extra fields; CopyToOutlook needs this non-null when item is non-null.
+        /// Extra fields; null when the contact came without them.
         /// </summary>
         public List<BadKeyValue> externs { get; set; }
 
@@ -129,8 +129,8 @@ namespace QuataVik
                 item.MobileTelephoneNumber = this.mobile;
                 // Counts "mobile" entries in list order to spread them over Outlook phone slots.
                 int mobileIndex = 0;
-                // Throws when externs is null.
-                foreach (BadKeyValue kv in externs)
+                // A contact without extra fields writes none.
+                foreach (BadKeyValue kv in externs ?? new List<BadKeyValue>())
                 {
                     switch (kv.flag)
                     {

@@ -96,7 +96,7 @@ namespace QuataVik
         public bool SendMessage(string str)
         {
             // When a read or write error has been signalled, this returns false and the message is
-            // not queued.
+            // not queued. The signal is set again for the watcher.
             if (!_errorEvent.WaitOne(1))
             {
                 NamedPipeMessage message = new NamedPipeMessage();
@@ -104,6 +104,7 @@ namespace QuataVik
                 _messagesFromClient.PushTail(message);
                 return true;
             }
+            _errorEvent.Set();
             return false;
         }
 
@@ -392,7 +393,7 @@ namespace QuataVik
                     if (clientObj == null) return;
             
                     // 监视管道通讯线程的访问错误
-                    while (!_exit && _runWatcher)
+                    while (_runWatcher)
                     {
                         // The 500 ms wait lets the exit flags be checked twice a second when no
                         // error arrives.

@@ -69,13 +69,17 @@ namespace QuataVik
                     // For example, a body length of 10 gives 4 + 4 + 10 = 18 bytes for the whole
                     // frame.
                     int messageCompletedLength  = MESSAGEHEAD.Length + MESSAGELENTHBYTES + messageBodyLenth;
-                    // When fewer bytes are available, nothing is cached and Completed stays false.
-                    // The caller then keeps the raw bytes itself.
+                    // When fewer bytes are available, Completed stays false and the bytes are
+                    // cached below, for AppendMessage to join with the rest.
                     if (bytesLenth >= messageCompletedLength)
                     {
                         ResizeAndFillCache(bytes, offset, messageCompletedLength);
                         CheckTheMessageCache();
                     }
+                }
+                if (!Completed)
+                {
+                    ResizeAndFillCache(bytes, offset, bytesLenth);
                 }
             }
         }

@@ -113,9 +113,8 @@ namespace QuataVik
                 {
                     if (explorer.ActiveInlineResponse != null)
                     {
-                        // Returns a contact only when the inline item is also a ContactItem; the
-                        // as cast otherwise gives null.
-                        if (explorer.ActiveInlineResponse is AppointmentItem)
+                        // Returns a contact only when the inline item is a ContactItem.
+                        if (explorer.ActiveInlineResponse is ContactItem)
                         {
                             item = explorer.ActiveInlineResponse as ContactItem; ;
                         }
@@ -363,9 +362,12 @@ namespace QuataVik
             }
             
 
-            // Assumes the logged-in user has a matching non-EAS account. If none is found,
-            // currentAccount is null and the next line throws.
+            // Without a non-EAS account of the logged-in user there are no folders to list.
             Outlook.Account currentAccount = GetUserAccount(Globals.ThisAddIn.GlobalData.UserName);
+            if (currentAccount == null)
+            {
+                return new List<Outlook.Folder>();
+            }
             Outlook.Folder folder = currentAccount.DeliveryStore.GetRootFolder() as Outlook.Folder; //获取根目录
 
             string path = folder.FolderPath;
@@ -521,10 +523,10 @@ namespace QuataVik
             // registry path, e.g. "16.0.5000.1000" becomes "16.0".
             string version = ThisAddIn.GetAppicationVersion().Substring(0, 4);
             string key = string.Format(@"Software\Microsoft\Office\{0}\Outlook\Options\Calendar", version);
-            // The key is opened writable because ExtractOrganizedMeetings is changed for the
-            // import and restored in the finally block, so the user's own setting is only
-            // overridden for the duration of the call.
-            Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key, writable: true);
+            // The key is opened writable, and created when Outlook has not written it yet, because
+            // ExtractOrganizedMeetings is changed for the import and restored in the finally
+            // block, so the user's own setting is only overridden for the duration of the call.
+            Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key);
             // A missing value is read as 0, and that 0 is what gets written back afterwards.
             int extractOrganizedMeetings = (int)rk.GetValue("ExtractOrganizedMeetings", 0);
             // Set to 1 before any OpenSharedItem call so that meetings organized by the current
@@ -592,10 +594,9 @@ namespace QuataVik
                     AppointmentItem appointmentItem = result.Move(folder) as AppointmentItem;
                     if (appointmentItem != null)
                     {
-                        // Move returns the relocated copy; the original reference is deleted and
-                        // replaced so later edits apply to the item in the target folder.
-                        result.Delete();
-
+                        // Move returns the relocated item and leaves the original reference
+                        // stale, so it is replaced and later edits apply to the item in the
+                        // target folder.
                         result = appointmentItem;
                         if (IsMeeting(result))
                         {

@@ -34,10 +34,10 @@ namespace QuataVik
             }
 
             try {
-                _mutex = new Mutex(initiallyOwned: true,
+                _mutex = new Mutex(initiallyOwned: false,
                                   name: name);
             } catch(Exception e) {
-                _mutex.Dispose();
+                _mutex?.Dispose();
                 _mutex = null;
 
                 return false;
@@ -55,6 +55,7 @@ namespace QuataVik
         {
             if (_mutex != null) {
                 _mutex.ReleaseMutex();
+                _mutex.Dispose();
                 _mutex = null;
             }
         }

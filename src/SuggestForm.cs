@@ -34,14 +34,14 @@ namespace QuataVik
                 MessageBox.Show(Globals.ThisAddIn.GetResourceString("Message_ContentNotEmpty"));
                 return;
             }
-            // Disabling blocks a second upload from another click; the form closes when the answer
-            // arrives.
-            this.buttonSend.Enabled = false;
             if (Globals.ThisAddIn.GlobalData.Logined)
             {
+                // Disabling blocks a second upload from another click; the form closes when the
+                // answer arrives.
+                this.buttonSend.Enabled = false;
                 // 拼装内容
                 string content = textBoxContent.Text;
-                if (!string.IsNullOrEmpty(textBoxContact.Text))
+                if (!string.IsNullOrEmpty(textBoxContact.Text) && StringUtil.StringCompare(textBoxContact.Text, textBoxContact.WaterMarkText) != 0)
                 {
                     content += "\n";
                     content += "Mobile: ";
@@ -68,7 +68,7 @@ namespace QuataVik
                     // 上传结束，把压缩文件删除
                     System.IO.File.Delete(zipPath);
                     SuggestForm form = weakThis.Target as SuggestForm;
-                    if (form == null) {
+                    if (OutlookUtil.FormDisposed(form)) {
                         return;
                     }
 

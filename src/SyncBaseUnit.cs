@@ -49,6 +49,7 @@ namespace QuataVik
                 _syncDataFromOutlookCurrent = _syncDataFromOutlook.Dequeue();
                 if (OutlookUtil.FolderItemIsRemoved(ref _syncDataFromOutlookCurrent._FolderFromOutlook))
                 {
+                    _syncDataFromOutlookCurrent = null;
                     continue;
                 }
 

@@ -1324,7 +1324,6 @@ namespace QuataVik
                         {
                             var syncBefore = GetSyncMark();
                             MarkSync(syncMark);
-                            // The downloaded file is not deleted on this path.
                             AppointmentItem calendarItem = OutlookUtil.LoadICS(icsLocal, folder, true);
                             if (calendarItem != null)
                             {
@@ -1352,6 +1351,7 @@ namespace QuataVik
                         {
                             Globals.ThisAddIn.GlobalData.HandleServerError(answer.error);
                         }
+                        File.Delete(icsLocal);
                         _pullCalendarUid.Remove(itemId);
                     }));
                 }));
@@ -1439,6 +1439,7 @@ namespace QuataVik
                                 item.Save();
                                 Globals.ThisAddIn.GlobalData.HandleServerError(answer.error);
                             }
+                            File.Delete(icsLocal);
                             _pullCalendarUid.Remove(uid);
                         }));
                     }));

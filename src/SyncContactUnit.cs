@@ -216,11 +216,11 @@ namespace QuataVik
                     }
 
                     // The same shift applies to deleted items. Non-contact items were also put in
-                    // this list, and the cast below expects every entry to be a ContactItem.
+                    // this list, so each entry is deleted as whatever item it is.
                     _initedCount -= futureDelItems.Count;
                     foreach (object item in futureDelItems)
                     {
-                        var delItem = (ContactItem) item;
+                        dynamic delItem = item;
                         delItem.Delete();
                     }
 
@@ -607,9 +607,10 @@ namespace QuataVik
                             }
 
                             // The user may have deleted the item while the request was in flight;
-                            // it is then left alone.
+                            // it is then left alone and the next upload goes on.
                             if (OutlookUtil.ContactItemIsRemoved(ref item))
                             {
+                                realSyncContactUnit.AddContactsToServer();
                                 return;
                             }
                             realSyncContactUnit.RefreshContactFolder();
@@ -691,6 +692,7 @@ namespace QuataVik
                     Contact contact = new Contact();
 
                     contact.RecoverFromOutlook(item);
+                    DateTime recordModifyDateTime = SyncUtil.GetOutlookNativeItemRecordModifyDateTime(item);
 
                     WeakReference weakThis = new WeakReference(this);
                     bool ret = Globals.ThisAddIn.SDKAdapter.UpdateContact(Globals.ThisAddIn.GlobalData.UserName, contact, answer =>
@@ -724,9 +726,12 @@ namespace QuataVik
                             }
                             else
                             {
+                                // The stamp goes back to before the upload, so the next scan
+                                // sends the edit again.
                                 SyncUtil.SetOutlookNativeItemAction(item, OutlookNativeItemAction.Action_None);
-                                SyncUtil.SetOutlookNativeItemRecordModifyDateTime(item, DateTime.Now);
+                                SyncUtil.SetOutlookNativeItemRecordModifyDateTime(item, recordModifyDateTime);
                                 item.Save();
+                                Globals.ThisAddIn.GlobalData.HandleServerError(answer.error);
                             }
                         }));
                     });

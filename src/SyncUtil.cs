@@ -444,6 +444,11 @@ namespace QuataVik
                         string[] masterIcsLines = System.IO.File.ReadAllLines(icsLocalPath);
                         foreach (Outlook.Exception e in recurrencePattern.Exceptions)
                         {
+                            // A deleted occurrence has no item; the master's EXDATE holds it.
+                            if (e.Deleted)
+                            {
+                                continue;
+                            }
                             string exceptionIcsFilePath = icsPath + Guid.NewGuid().ToString() + ".ics";
                             e.AppointmentItem.SaveAs(exceptionIcsFilePath, Outlook.OlSaveAsType.olICal);
 
@@ -500,7 +505,8 @@ namespace QuataVik
                                         // Exceptions are matched to master VEVENT blocks only by
                                         // SEQUENCE number. masterBeginEvent is the last
                                         // BEGIN:VEVENT seen before the matching line. Only the
-                                        // first match is replaced.
+                                        // first match is replaced, and never the series block,
+                                        // the one that holds RRULE.
                                         int sequence = int.Parse(l.Substring("SEQUENCE:".Length));
                                         if (sequence == exceptionIcsSeq)
                                         {
@@ -517,6 +523,11 @@ namespace QuataVik
                                             if (masterEndEvent == -1)
                                             {
                                                 break;
+                                            }
+                                            if (Array.FindIndex(masterIcsLines, masterBeginEvent, masterEndEvent - masterBeginEvent, s => s.IndexOf("RRULE:") == 0) != -1)
+                                            {
+                                                masterEndEvent = -1;
+                                                continue;
                                             }
 
                                             // The new length is the master length, minus the
@@ -568,9 +579,9 @@ namespace QuataVik
 
                         int beginEvent = -1;
                         int vEventSequence = -1;
-                        // sequence -> attendee info.
+                        // place of the changed VEVENT in the file -> attendee info.
                         SortedDictionary<int, List<string>> attendeesForOriginalSequence = new SortedDictionary<int, List<string>>();
-                        // sequence -> discription.
+                        // place of the changed VEVENT in the file -> discription.
                         Dictionary<int, string> htmlDescriptionForOriginalSequence = new Dictionary<int, string>();
                         string xAltDesc = "X-ALT-DESC;FMTTYPE=text/html:";
                         for (int i = 0, n = icsLines.Length; i < n; ++i)
@@ -586,9 +597,12 @@ namespace QuataVik
                             {
                                 vEventSequence = int.Parse(l.Substring("SEQUENCE:".Length));
                                 // Sequence 0 is not recorded, so a VEVENT with SEQUENCE:0
-                                // contributes no attendees and no description.
+                                // contributes no attendees and no description. Others are keyed
+                                // by their place in the file, which is the exceptions' order, so
+                                // equal sequences stay apart.
                                 if (vEventSequence > 0)
                                 {
+                                    vEventSequence = attendeesForOriginalSequence.Count + 1;
                                     attendeesForOriginalSequence.Add(vEventSequence, new List<string>());
                                 }
                                 continue;
@@ -599,20 +613,22 @@ namespace QuataVik
                                 if (vEventSequence> 0)
                                 {
                                     StringBuilder ll = new StringBuilder(l);
-                                    if (i+1 < n)
+                                    // Folded lines go on with a tab or a space, dropped when joined;
+                                    // empty lines between are skipped.
+                                    for (int j = i + 1; j < n; ++j)
                                     {
-                                        l=icsLines[i + 1];
-                                        if (l.IndexOf('\t') == 0)
+                                        l = icsLines[j];
+                                        if (l.Length == 0)
                                         {
-                                            ll.Append(l.Trim());
+                                            continue;
                                         }
-                                        else if (l.Length == 0)
+                                        else if (l.IndexOf('\t') == 0 || l.IndexOf(' ') == 0)
                                         {
-                                            l = icsLines[i+2];
-                                            if (l.IndexOf('\t') == 0)
-                                            {
-                                                ll.Append(l.Trim());
-                                            }
+                                            ll.Append(l.Substring(1));
+                                        }
+                                        else
+                                        {
+                                            break;
                                         }
                                     }
                                     attendeesForOriginalSequence[vEventSequence].Add(ll.ToString());
@@ -625,8 +641,9 @@ namespace QuataVik
                                 if (vEventSequence> 0)
                                 {
                                     StringBuilder ll = new StringBuilder(l.Trim());
-                                    // Empty lines are skipped and tab-prefixed lines are joined,
-                                    // until the first other line ends the description.
+                                    // Empty lines are skipped and folded lines, going on with a
+                                    // tab or a space, are joined, until the first other line ends
+                                    // the description.
                                     for (int j = i+1; j < n; ++j)
                                     {
                                         l = icsLines[j];
@@ -634,9 +651,9 @@ namespace QuataVik
                                         {
                                             continue;
                                         }
-                                        else if (l.IndexOf('\t') == 0)
+                                        else if (l.IndexOf('\t') == 0 || l.IndexOf(' ') == 0)
                                         {
-                                            ll.Append(l.Trim());
+                                            ll.Append(l.Substring(1));
                                         }
                                         else
                                         {
@@ -674,8 +691,9 @@ namespace QuataVik
 
                             // get the vEvent index to insert.
                             int vEventToInsert = -1;
-                            // Each exception takes the next sorted key. If the exceptions
-                            // outnumber the keys, Current no longer refers to a valid key.
+                            // Each exception takes the next changed VEVENT in file order. If the
+                            // exceptions outnumber the keys, Current no longer refers to a valid
+                            // key.
                             kenum.MoveNext();
                             vEventToInsert = kenum.Current;
 

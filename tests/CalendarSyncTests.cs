@@ -35,6 +35,8 @@ namespace QuataVik.Tests
                 && _fixture.Folder("Minono_Team[alice@minono.example_team]") != null
                 && Outlook("Minono_Team").Contains("appointment Team lunch | 2027-01-12 12:00 | 2027-01-12 13:00 | Canteen | rid=EVENT-TEAM-LUNCH"), "both events in Outlook");
             Assert.DoesNotContain("Team lunch", Outlook("Calendar"));
+            // each event loaded at its first download
+            Assert.DoesNotContain("errorMessage", _fixture.HelperLog);
 
             _fixture.Operator("folder-delete team");
             _fixture.SyncUntil("_calendarSync", 6, () => _fixture.Folder("Minono_Team") == null, "the shared folder removed");
@@ -62,6 +64,8 @@ namespace QuataVik.Tests
         [Fact]
         public void EventsAddedAndChangedAtTheHelperReachOutlook()
         {
+            // an Outlook that has not written its calendar options yet
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(string.Format(@"Software\Microsoft\Office\{0}\Outlook\Options\Calendar", ThisAddIn.GetAppicationVersion().Substring(0, 4)), false);
             _fixture.Operator("event-add default;Standup;2027-01-20 09:00;2027-01-20 09:15");
             _fixture.SyncUntil("_calendarSync", 6, () => Outlook("Calendar").Contains("appointment Standup | 2027-01-20 09:00 | 2027-01-20 09:15"), "Standup in Outlook");
 

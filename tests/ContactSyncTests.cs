@@ -68,6 +68,21 @@ namespace QuataVik.Tests
         }
 
         [Fact]
+        public void ContactDeletedWhileItsUploadIsAnsweredLeavesTheNextUploadToRun()
+        {
+            _fixture.Host.Run("add-contact MinonoContact Lea Wu;lea@example.org;");
+            _fixture.Host.Run("add-contact MinonoContact Max Bo;max@example.org;");
+            var deleter = new System.Threading.Thread(() =>
+            {
+                HostFixture.WaitFor(() => _fixture.HelperLog.Contains("\"name\":\"Lea Wu\""), "Lea's upload");
+                _fixture.Host.Run("delete MinonoContact Lea Wu");
+            });
+            deleter.Start();
+            _fixture.SyncUntil("_contactSync", 3, () => AtHelper("Max Bo") != null, "Max at the helper");
+            deleter.Join();
+        }
+
+        [Fact]
         public void ContactDeletedInOutlookIsDeletedAtTheHelper()
         {
             _fixture.Host.Run("add-contact MinonoContact Jin Yu;jin@example.org;");

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -33,11 +35,33 @@ namespace QuataVik.Tests
             Assert.Equal(1, queue.PopAll(ref messages));
             Assert.Equal("{\"packetId\":2}", messages[0].UnpackMessage());
         }
+
+        [Fact]
+        public void MessageJoinsTheCachedPartsOfAFrame()
+        {
+            byte[] frame = Frame("{\"packetId\":3}");
+            var first = new NamedPipeMessage();
+            first.PackMessage(frame, 0, 11);
+            var rest = new NamedPipeMessage();
+            rest.PackMessage(frame, 11, frame.Length - 11);
+            Assert.False(first.Completed);
+
+            first.AppendMessage(rest);
+            Assert.True(first.Completed);
+            Assert.Equal("{\"packetId\":3}", first.UnpackMessage());
+        }
     }
 
     [Collection("host")]
     public class PipeTests
     {
+        private readonly HostFixture _fixture;
+
+        public PipeTests(HostFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
         [Fact]
         public void SDKAdapterSignsInAndGetsTheContactResetUntilUnsubscribed()
         {
@@ -66,6 +90,32 @@ namespace QuataVik.Tests
             {
                 adapter.Client.StopClient();
                 adapter.Client.ExitClient();
+            }
+        }
+
+        [Fact]
+        public void ClientStartedAgainReportsTheHelperGone()
+        {
+            var log = new StringBuilder();
+            Process helper = _fixture.Mono(Path.Combine(HostFixture.Bin, "Helper.exe") + " other.json QuataVikOther", log);
+            HostFixture.WaitFor(() => { lock (log) { return log.ToString().Contains("helper listening"); } }, "the other helper to listen");
+            var client = new NamedPipeClient(@"\\.\pipe\QuataVikOther");
+            int errors = 0;
+            client.ErrorHandler += error => Interlocked.Increment(ref errors);
+            try
+            {
+                client.StartClient();
+                client.StopClient();
+                Thread.Sleep(1000);
+                client.StartClient();
+
+                helper.Kill();
+                HostFixture.WaitFor(() => errors == 1, "the broken pipe reported");
+            }
+            finally
+            {
+                client.StopClient();
+                client.ExitClient();
             }
         }
     }

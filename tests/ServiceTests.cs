@@ -41,6 +41,22 @@ namespace QuataVik.Tests
             Assert.Contains("The calendar sync is slow.\nMobile: 13912345678", text);
             Assert.True(new FileInfo(Directory.GetFiles(feedback, "*.zip").Single()).Length > 0);
             Assert.Empty(Directory.GetFiles(ThisAddIn.GetClickOnceDirectory(), "*.zip"));
+
+            // closed before the answer comes
+            int start = _fixture.HelperLog.Length;
+            Run("click buttonSuggest");
+            Run("set textBoxContent Closed at once.");
+            _fixture.Host.Explorer.Invoke(new System.Action(() =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.OfType<SuggestForm>().Single();
+                ((System.Windows.Forms.Button)form.Controls.Find("buttonSend", true)[0]).PerformClick();
+                form.Close();
+            }));
+            HostFixture.WaitFor(() => Directory.GetFiles(feedback, "*.txt").Length == 2, "the second feedback");
+            // the number box held only its tip
+            Assert.DoesNotContain("Mobile:", File.ReadAllText(Directory.GetFiles(feedback, "*.txt").Max()));
+            System.Threading.Thread.Sleep(1000);
+            Assert.DoesNotContain("SDKAdapter answer failed", _fixture.HelperLog.Substring(start));
         }
 
         [Fact]

@@ -31,6 +31,19 @@ namespace QuataVik.Tests
         }
 
         [Fact]
+        public void SingleLockIsFreeAgainOnceUnlocked()
+        {
+            var first = new SingleLock();
+            Assert.True(first.Lock("QuataVik.Tests.SingleLock"));
+            Assert.False(new SingleLock().Lock("QuataVik.Tests.SingleLock"));
+            first.Unlock();
+
+            var again = new SingleLock();
+            Assert.True(again.Lock("QuataVik.Tests.SingleLock"));
+            again.Unlock();
+        }
+
+        [Fact]
         public void OutlookWithExchangeShowsTheNoticeAndQuitsCleanly()
         {
             using (var outlook = new OtherOutlook(_fixture, "carol@minono.example", "--exchange"))

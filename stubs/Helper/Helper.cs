@@ -664,7 +664,7 @@ namespace Helper
             {
                 case "contact-add":
                     {
-                        var contact = new Contact { name = parts[0], email = parts[1], mobile = parts.Length > 2 ? parts[2] : "", externs = new List<BadKeyValue>() };
+                        var contact = new Contact { name = parts[0], email = parts[1], mobile = parts.Length > 2 ? parts[2] : "" };
                         AddContact(data, contact, "contact added");
                         break;
                     }

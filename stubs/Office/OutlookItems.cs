@@ -68,7 +68,7 @@ namespace Microsoft.Office.Interop.Outlook
             Detach(!_moved);
         }
 
-        /// <summary>Moves the item to another folder and returns it there; this object stays behind, detached.</summary>
+        /// <summary>Moves the item to another folder and returns it there; this object is then gone, as in Outlook.</summary>
         public dynamic Move(MAPIFolder destFldr)
         {
             Check();
@@ -84,7 +84,7 @@ namespace Microsoft.Office.Interop.Outlook
             OutlookItem moved = Clone();
             moved.Parent = destFldr;
             moved._moved = false;
-            _moved = true;
+            Detach(true);
             moved.Save();
             return moved;
         }
@@ -302,6 +302,7 @@ namespace Microsoft.Office.Interop.Outlook
     {
         public AppointmentItem AppointmentItem { get; set; }
         public DateTime OriginalDate { get; set; }
+        public bool Deleted { get; set; }
     }
 
     /// <summary>The iCalendar (RFC 5545) text of one appointment: the fields Outlook puts in a VEVENT.</summary>
