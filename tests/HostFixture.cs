@@ -250,6 +250,14 @@ namespace QuataVik.Tests
         {
             try
             {
+                // a dialog left open by a failed step would keep Outlook from quitting
+                Host.Explorer.Invoke(new Action(() =>
+                {
+                    foreach (System.Windows.Forms.Form dialog in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).Reverse().ToList())
+                    {
+                        dialog.Close();
+                    }
+                }));
                 Host.Run("quit");
                 _uiThread.Join(15000);
             }

@@ -51,6 +51,7 @@ namespace QuataVik.Tests
             _fixture.Host.Run("press buttonOK");
             _fixture.WaitForDialog("The account or password is wrong.");
             _fixture.Host.Run("press OK");
+            _fixture.WaitForDialog("Sign in to Minono");
             _fixture.Host.Run("press buttonCancel");
 
             Assert.False(_fixture.AddIn.GlobalData.Logined);
@@ -66,6 +67,7 @@ namespace QuataVik.Tests
             _fixture.Host.Run("press buttonOK");
             _fixture.WaitForDialog("Please enter your account and password.");
             _fixture.Host.Run("press OK");
+            _fixture.WaitForDialog("Sign in to Minono");
             _fixture.Host.Run("press buttonCancel");
             Assert.Equal(logins, HostFixture.Count(_fixture.HelperLog, "> Login"));
         }
