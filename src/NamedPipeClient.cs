@@ -113,7 +113,8 @@ namespace QuataVik
             // 尝试连接20次
             int attempts = 20;
             // Up to 20 attempts are made. A busy pipe waits up to 5 s for a free instance and then
-            // retries at once. Other errors sleep 1 s before the next try.
+            // retries at once. Other errors sleep 1 s before the next try. The last failed attempt
+            // throws, busy or not.
             while (attempts != 0)
             {
                 attempts--;
@@ -129,7 +130,7 @@ namespace QuataVik
                 // CreateFile returns INVALID_HANDLE_VALUE, which is -1, on failure.
                 if (_hPipe.ToInt32() != -1) // 如果不等于-1连接成功
                 {
-                    System.Diagnostics.Trace.WriteLine("The named pipe, {0}, is connected.", _serverName);
+                    System.Diagnostics.Trace.WriteLine(string.Format("The named pipe, {0}, is connected.", _serverName));
                     // 发送和接受类型为PIPE_TYPE_BYTE
                     PipeMode mode = PipeMode.PIPE_TYPE_BYTE;
 
@@ -147,6 +148,8 @@ namespace QuataVik
                     else
                     {
                         // 失败了再给机会
+                        // The handle is closed before the next CreateFile replaces it.
+                        PipeNative.CloseHandle(_hPipe);
                         System.Threading.Thread.Sleep(50);
                     }
                 }
@@ -155,8 +158,8 @@ namespace QuataVik
                     // The error code is read straight after CreateFile, before the next API call
                     // can replace it.
                     uint errorCode = PipeNative.GetLastError();
-                    // 如果管道不是忙碌状态，或者等待命名管道失败
-                    if (errorCode != PipeNative.ERROR_PIPE_BUSY ||
+                    // 如果是最后一次尝试，或者管道不是忙碌状态，或者等待命名管道失败
+                    if (attempts == 0 || errorCode != PipeNative.ERROR_PIPE_BUSY ||
                         !PipeNative.WaitNamedPipe(_serverName, 5000))
                     {
                         // 是最后一次尝试，报错

@@ -86,6 +86,7 @@ namespace QuataVik
             this.RibbonType = "Microsoft.Outlook.Appointment, Microsoft.Outlook.Mail.Compose";
             this.Tabs.Add(this.WriterTab);
             this.Load += new Microsoft.Office.Tools.Ribbon.RibbonUIEventHandler(this.RibbonWriter_Load);
+            this.Close += new System.EventHandler(this.RibbonWriter_Close);
             this.WriterTab.ResumeLayout(false);
             this.WriterTab.PerformLayout();
             this.group1.ResumeLayout(false);

@@ -20,6 +20,11 @@ namespace QuataVik
             Globals.ThisAddIn.GlobalData.LoginStatusChanged += DoLoginStatusChanged;
         }
 
+        private void RibbonWriter_Close(object sender, EventArgs e)
+        {
+            Globals.ThisAddIn.GlobalData.LoginStatusChanged -= DoLoginStatusChanged;
+        }
+
         private void buttonContact_Click(object sender, RibbonControlEventArgs e)
         {
             ContactForm form = new ContactForm(OutlookUtil.GetEditingMailItem(), OutlookUtil.GetEditingAppointmentItem());

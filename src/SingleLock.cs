@@ -33,11 +33,21 @@ namespace QuataVik
                 return false;
             }
 
+            bool createdNew;
             try {
                 _mutex = new Mutex(initiallyOwned: false,
-                                  name: name);
+                                  name: name,
+                                  createdNew: out createdNew);
             } catch(Exception e) {
                 _mutex?.Dispose();
+                _mutex = null;
+
+                return false;
+            }
+
+            // Another instance may have created the name since the check above.
+            if (!createdNew) {
+                _mutex.Dispose();
                 _mutex = null;
 
                 return false;

@@ -248,6 +248,17 @@ namespace Microsoft.Office.Tools.Ribbon
             }
         }
 
+        public event EventHandler Close;
+
+        /// <summary>The ribbon's window closes: the host raises this before it disposes the ribbon.</summary>
+        public void RaiseClose()
+        {
+            if (Close != null)
+            {
+                Close(this, EventArgs.Empty);
+            }
+        }
+
         /// <summary>Every control on the ribbon's tabs, groups first.</summary>
         public IEnumerable<RibbonControl> Controls
         {

@@ -366,6 +366,7 @@ namespace OutlookHost
                 Outlook.Inspectors.Remove(inspector);
                 foreach (RibbonBase ribbon in _windows[window])
                 {
+                    ribbon.RaiseClose();
                     ribbon.Dispose();
                 }
                 _windows.Remove(window);
