@@ -197,8 +197,6 @@ namespace QuataVik
                     var folderIter = folderInServer.GetEnumerator();
                     while (folderIter.MoveNext())
                     {
-                        var folderKv = folderIter.Current;
-                        string folderId = folderKv.Key;
                         Folder folder = folderIter.Current.Value;
 
                         // Every new folder is created under the current user as owner.
@@ -277,7 +275,7 @@ namespace QuataVik
                     if (folder.DefaultItemType == OlItemType.olMailItem)
                     {
                         //账户根文件夹
-                        foreach (MAPIFolder subFolder in ((Microsoft.Office.Interop.Outlook.Folder)folder).Folders)
+                        foreach (MAPIFolder subFolder in folder.Folders)
                         {
                             //应该进来的是只有两个日历，一个是自己的默认日历文件夹，另外一个是Minono文件夹
                             if (subFolder.DefaultItemType == OlItemType.olAppointmentItem && !entryIds.Contains(subFolder.EntryID) && subFolder.Name.Contains(identification))
@@ -319,14 +317,14 @@ namespace QuataVik
             }
 
             string information = folderName.Substring(left+1,right-left-1);  //管理员邮箱&iOSFoderId
-            int en = information.LastIndexOf('_');
-            if (en == -1)
+            int separator = information.LastIndexOf('_');
+            if (separator == -1)
             {
                 return false;
             }
 
-            ownerEmail = information.Substring(0, en);
-            folderId = information.Substring(en + 1);
+            ownerEmail = information.Substring(0, separator);
+            folderId = information.Substring(separator + 1);
 
             return true;
         }
@@ -576,25 +574,23 @@ namespace QuataVik
                             MarkSync(true);
                             try
                             {
-                                List<Calendar> _calendarsListFromResetMessage = answer.calendarsWithReset;
-                                if (_calendarsListFromResetMessage != null)
+                                List<Calendar> calendarsFromMessage = answer.calendarsWithReset;
+                                if (calendarsFromMessage != null)
                                 {
                                     System.Diagnostics.Trace.WriteLine(string.Format("SyncCalendarWithRest Begin Folder:{0}", _syncDataFromOutlookCurrent._FolderFromOutlook.Name));
                                     var startTime = DateTime.Now;
-                                    SyncCalendarWithReset(_calendarsListFromResetMessage, _syncDataFromOutlookCurrent);
+                                    SyncCalendarWithReset(calendarsFromMessage, _syncDataFromOutlookCurrent);
                                     var endTime = DateTime.Now;
                                     System.Diagnostics.Trace.WriteLine(string.Format("SyncCalendarWithReset Completed. Folder:{0}. Count:{1} Cost:{2}", _syncDataFromOutlookCurrent._FolderFromOutlook.Name,_syncDataFromOutlookCurrent._FolderFromOutlook.Items.Count,(endTime - startTime).ToString()));
                                 }
 
                                 // Drains every queued update, including ones from earlier skipped
                                 // passes.
-                                _calendarsListFromResetMessage = PopCalendarsListWithLock(ref _calendarsUpdate, _calendarsUpdateLock);
-                                if (!CollectionUtil.IsEmpty(_calendarsListFromResetMessage))
+                                calendarsFromMessage = PopCalendarsListWithLock(ref _calendarsUpdate, _calendarsUpdateLock);
+                                if (!CollectionUtil.IsEmpty(calendarsFromMessage))
                                 {
                                     System.Diagnostics.Trace.WriteLine("SyncCalendarWithUpdate Start");
-                                    var startTime = DateTime.Now;
-                                    SyncCalendarWithUpdate(_calendarsListFromResetMessage);
-                                    var endTime = DateTime.Now;
+                                    SyncCalendarWithUpdate(calendarsFromMessage);
                                 }
                             }
                             catch (System.Exception exception)
@@ -906,9 +902,6 @@ namespace QuataVik
             Trace.WriteLine(string.Format("share calendar in answer count={0}", results.Count));
 
             Dictionary<string, AppointmentItem> map = new Dictionary<string, AppointmentItem>();
-            // This value is not read anywhere in the method. The range check uses the six-month
-            // cutoff.
-            var nowMonthAgo = DateTime.Now.AddMonths(-3);       //更改为3个,小于3节约资源,大于3使用数据量过大
             foreach (AppointmentItem calendarItem in holderData._ItemsFromOutlook)
             {
                 if (OutOfDepartmentTime() && OutlookUtil.isOutlookActive())
@@ -1532,7 +1525,7 @@ namespace QuataVik
             if (calendarItem != null)
             {
                 string uId = SyncUtil.GetOutlookNativeItemServerRid(calendarItem);
-                if (!OutlookUtil.IsMeeting((dynamic)item))
+                if (!OutlookUtil.IsMeeting(calendarItem))
                 {
                     return _calendarMoveItemId.Add(uId);
                 }

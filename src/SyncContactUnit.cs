@@ -121,7 +121,7 @@ namespace QuataVik
             {
                 if (!_finishInit)
                 {
-                    int m = 0;
+                    int index = 0;
                     List<DistListItem> disListItems = new List<DistListItem>();
                     List<object> futureDelItems = new List<object>();
 
@@ -130,14 +130,14 @@ namespace QuataVik
                         // Only the window [_initedCount, _initedCount + IterationMaxCount) is
                         // processed on this call; earlier items were handled by previous calls,
                         // later ones wait for the next call.
-                        if (m >= _initedCount && m < _initedCount + IterationMaxCount)
+                        if (index >= _initedCount && index < _initedCount + IterationMaxCount)
                         {
                             if (item is ContactItem)
                             {
                                 ContactItem contactItem = item as ContactItem;
                                 try
                                 {
-                                    Trace.WriteLine(m+":contact-" + contactItem.FullName);
+                                    Trace.WriteLine(index+":contact-" + contactItem.FullName);
                                     SyncUtil.SetOutlookNativeItemAction(contactItem, OutlookNativeItemAction.Action_None);
 
                                     String outlookRid = SyncUtil.GetOutlookNativeItemServerRid(contactItem);
@@ -181,23 +181,23 @@ namespace QuataVik
                                     // the method moves it forward again, so the next call restarts
                                     // at the same slice and the broken contact is revisited once
                                     // the user moves it.
-                                    _initedCount = m - IterationMaxCount;
+                                    _initedCount = index - IterationMaxCount;
                                     break;
                                 }
                             }
                             else if (item is DistListItem)
                             {
                                 DistListItem disListItem = item as DistListItem;
-                                Trace.WriteLine(m + ":disList-" + disListItem.DLName);
+                                Trace.WriteLine(index + ":disList-" + disListItem.DLName);
                                 disListItems.Add(disListItem);
                             }
                             else
                             {
-                                Trace.WriteLine(m + ":unknown");
+                                Trace.WriteLine(index + ":unknown");
                                 futureDelItems.Add(item);
                             }
                         }
-                        m ++;
+                        index ++;
                     }
 
                     // Each distribution list moved out shrinks the folder by one item, so the
@@ -953,7 +953,6 @@ namespace QuataVik
                     int addToOutlookCount = 0;
                     foreach (Contact contact in _needToAddOutlook.Values)
                     {
-                        DeleteContactDelegate cb = null;
                         if (_removingContactRid.ContainsKey(contact.itemId))
                         {
                             Trace.WriteLine("contact deleted by user name:"+contact.displayName);
@@ -966,10 +965,10 @@ namespace QuataVik
                             // not copied locally.
                             if (!string.IsNullOrEmpty(contact.outerId) && _addServerFailedClientIds.TryRemove(contact.outerId, out clientId))
                             {
-                                Globals.ThisAddIn.SDKAdapter.DeleteContact(Globals.ThisAddIn.GlobalData.UserName, contact, cb = cb ?? (deleteAnswer =>
+                                Globals.ThisAddIn.SDKAdapter.DeleteContact(Globals.ThisAddIn.GlobalData.UserName, contact, deleteAnswer =>
                                 {
                                     Trace.WriteLine(String.Format("delete contact with failed clientId. clientId={0}", clientId));
-                                }));
+                                });
                             }
                             else
                             {

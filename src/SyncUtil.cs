@@ -139,7 +139,7 @@ namespace QuataVik
                 return userProperty.Value;
             }
             // Items that were never stamped fall back to their creation time.
-            return (DateTime)item.CreationTime;
+            return item.CreationTime;
         }
 
         public static DateTime GetOutlookNativeItemRecordModifyDateTime(Outlook.AppointmentItem item)
@@ -149,7 +149,7 @@ namespace QuataVik
             {
                 return userProperty.Value;
             }
-            return (DateTime)item.CreationTime;
+            return item.CreationTime;
         }
 
         public static void SetOutlookNativeItemRecordModifyDateTime(Outlook.ContactItem item, DateTime modifyDateTime)
@@ -183,7 +183,7 @@ namespace QuataVik
                 bool recurring = Array.IndexOf(lines, "BEGIN:VEVENT") != Array.LastIndexOf(lines, "BEGIN:VEVENT");
                 if (recurring)
                 {
-                    int beginVTimeZone = -1;
+                    int endVTimeZone = -1;
                     int beginVEvent = -1;
                     int endVEvent = -1;
                     int recurrenceId = -1;
@@ -201,12 +201,11 @@ namespace QuataVik
                             lines = tmpLines.ToArray();
                             continue;
                         }
-                        // Despite its name, this variable holds the index of the END:VTIMEZONE
-                        // line. Everything up to and including that line is copied as the header
-                        // of each split file.
-                        if (beginVTimeZone == -1 && line.IndexOf("END:VTIMEZONE") == 0)
+                        // Everything up to and including the END:VTIMEZONE line is copied as the
+                        // header of each split file.
+                        if (endVTimeZone == -1 && line.IndexOf("END:VTIMEZONE") == 0)
                         {
-                            beginVTimeZone = i;
+                            endVTimeZone = i;
                             continue;
                         }
                         if (beginVEvent == -1 && line.IndexOf("BEGIN:VEVENT") == 0)
@@ -227,11 +226,11 @@ namespace QuataVik
                         if (endVEvent == -1 && line.IndexOf("END:VEVENT") == 0)
                         {
                             endVEvent = i;
-                            if (beginVTimeZone == -1)
+                            if (endVTimeZone == -1)
                             {
                                 // Without a time zone block, the header is every line before the
                                 // first VEVENT.
-                                beginVTimeZone = beginVEvent - 1;
+                                endVTimeZone = beginVEvent - 1;
                             }
 
                             // Only events that carry a RECURRENCE-ID, that is changed occurrences,
@@ -243,9 +242,9 @@ namespace QuataVik
                                 // block and the file's last line. For example, a header at lines
                                 // 0..9, an event at lines 12..20 and 30 lines in all give 10 + 9 +
                                 // 1 = 20 lines, with lines[29] as the closing line.
-                                string[] vEventsToInsert = new string[beginVTimeZone + 1 + (endVEvent - beginVEvent + 1) + 1];
-                                Array.Copy(lines, 0, vEventsToInsert, 0, beginVTimeZone + 1);
-                                Array.Copy(lines, beginVEvent, vEventsToInsert, beginVTimeZone + 1, endVEvent - beginVEvent + 1);
+                                string[] vEventsToInsert = new string[endVTimeZone + 1 + (endVEvent - beginVEvent + 1) + 1];
+                                Array.Copy(lines, 0, vEventsToInsert, 0, endVTimeZone + 1);
+                                Array.Copy(lines, beginVEvent, vEventsToInsert, endVTimeZone + 1, endVEvent - beginVEvent + 1);
                                 vEventsToInsert[vEventsToInsert.Length - 1] = lines[lines.Length - 1];
 
                                 string icsPath = ThisAddIn.GetApplicationTempDataDirectory() + @"ics\";
@@ -255,7 +254,7 @@ namespace QuataVik
                                 newIcsLocalPaths.Add(tmpIcsFilePath);
                             }
                             // Resetting these markers lets the next VEVENT block be found again.
-                            // beginVTimeZone and attendee are kept across blocks, so every split
+                            // endVTimeZone and attendee are kept across blocks, so every split
                             // file shares the same header.
                             beginVEvent = endVEvent = recurrenceId = -1;
                             continue;
@@ -663,8 +662,8 @@ namespace QuataVik
 
                                     // The ICS escapes for ';' and ',' are undone before the text
                                     // is wrapped in html and body tags.
-                                    string xx = ll.Replace("\r\n", "").Replace("\\;", ";").Replace("\\,", ",").ToString();
-                                    htmlDescriptionForOriginalSequence.Add(vEventSequence, String.Format("<html><body>{0}</body></html>", xx.Substring(xAltDesc.Length)));
+                                    string description = ll.Replace("\r\n", "").Replace("\\;", ";").Replace("\\,", ",").ToString();
+                                    htmlDescriptionForOriginalSequence.Add(vEventSequence, String.Format("<html><body>{0}</body></html>", description.Substring(xAltDesc.Length)));
                                 }
                                 continue;
                             }
@@ -716,28 +715,28 @@ namespace QuataVik
                             // add attendee.
                             int cn = -1;
                             int mailto = -1;
-                            foreach (string i in attendee)
+                            foreach (string attendeeLine in attendee)
                             {
                                 string name = "";
-                                cn = i.IndexOf("CN=\"");
+                                cn = attendeeLine.IndexOf("CN=\"");
                                 if (cn != -1)
                                 {
-                                    int cnend = i.IndexOf('\"', cn + "CN=\"".Length);
+                                    int cnend = attendeeLine.IndexOf('\"', cn + "CN=\"".Length);
                                     if (cnend - cn - "CN=\"".Length > 0)
                                     {
-                                        name =  i.Substring(cn + "CN=\"".Length, cnend - cn - "CN=\"".Length);
+                                        name =  attendeeLine.Substring(cn + "CN=\"".Length, cnend - cn - "CN=\"".Length);
                                     }
                                 }
                                 
                                 string mail = "";
-                                mailto = i.IndexOf("mailto:");
+                                mailto = attendeeLine.IndexOf("mailto:");
                                 if (mailto != -1)
                                 {
-                                    int mailend = i.IndexOf(';', mailto + "mailto:".Length);
-                                    mailend = mailend == -1 ? i.Length : mailend;
+                                    int mailend = attendeeLine.IndexOf(';', mailto + "mailto:".Length);
+                                    mailend = mailend == -1 ? attendeeLine.Length : mailend;
                                     if (mailend - mailto - "mailto:".Length > 0)
                                     {
-                                        mail = i.Substring(mailto + "mailto:".Length, mailend - mailto - "mailto:".Length);
+                                        mail = attendeeLine.Substring(mailto + "mailto:".Length, mailend - mailto - "mailto:".Length);
                                     }
                                 }
                                 // When there is a name, the address takes the form "name<NO-BREAK
@@ -746,18 +745,18 @@ namespace QuataVik
                                 string address = string.IsNullOrEmpty(name) ? mail : (name + "\u00A0<" + mail + ">"); // NO-BREAK SPACE
                                 Outlook.Recipient recipient = appoint.Recipients.Add(address);
                                 // Any attendee without ROLE=OPT-PARTICIPANT is added as required.
-                                recipient.Type = i.IndexOf("ROLE=OPT-PARTICIPANT") != -1 ? Convert.ToInt32(Outlook.OlMeetingRecipientType.olOptional) : Convert.ToInt32(Outlook.OlMeetingRecipientType.olRequired); 
+                                recipient.Type = attendeeLine.IndexOf("ROLE=OPT-PARTICIPANT") != -1 ? Convert.ToInt32(Outlook.OlMeetingRecipientType.olOptional) : Convert.ToInt32(Outlook.OlMeetingRecipientType.olRequired); 
                             }
 
                             appoint.Recipients.ResolveAll();
 
-                            string dxAltDesc = "";
-                            if (htmlDescriptionForOriginalSequence.TryGetValue(vEventToInsert, out dxAltDesc))
+                            string htmlDescription = "";
+                            if (htmlDescriptionForOriginalSequence.TryGetValue(vEventToInsert, out htmlDescription))
                             {
-                                if (!string.IsNullOrEmpty(dxAltDesc))
+                                if (!string.IsNullOrEmpty(htmlDescription))
                                 {
                                     Outlook.MailItem mailItem = (Outlook.MailItem)Globals.ThisAddIn.Application.CreateItem(Outlook.OlItemType.olMailItem);
-                                    mailItem.HTMLBody = dxAltDesc;
+                                    mailItem.HTMLBody = htmlDescription;
                                     Office.Word.Document wDoc = mailItem.GetInspector.WordEditor as Office.Word.Document;
                                     ///apointWDoc，需修改源ics文件的邮件体，应修改日程的wordEditor
                                     Office.Word.Document apointWDoc = appoint.GetInspector.WordEditor as Office.Word.Document;
