@@ -83,13 +83,13 @@ namespace QuataVik
         {
             set
             {
-                bool tmp = _logined;
+                bool wasLogined = _logined;
                 _logined = value;
 
                 // The synchronizer starts only on a false-to-true transition, so setting true
                 // again does not restart the thread. Setting false does not stop it; the loop
                 // keeps running but skips work while _logined is false.
-                if (_logined && !tmp)
+                if (_logined && !wasLogined)
                 {
                     OpenSynchronizer();
                 }
@@ -202,10 +202,10 @@ namespace QuataVik
                 // A signal on _autoEventChecker ends the loop.
                 while (!_autoEventChecker.WaitOne(timeout))
                 {
-                    Globals.ThisAddIn.SDKAdapter.CheckUpdate(UserName, answerL2 =>
+                    Globals.ThisAddIn.SDKAdapter.CheckUpdate(UserName, answer =>
                     {
-                        var strongThisL3 = weakThis.Target;
-                        if (strongThisL3 == null)
+                        var strongThisL2 = weakThis.Target;
+                        if (strongThisL2 == null)
                         {
                             return;
                         }
@@ -218,7 +218,7 @@ namespace QuataVik
                             return;
                         }
 
-                        HandleUpdateAnswer(answerL2.updateStatus, answerL2.appVersion, answerL2.updateInfo, false);
+                        HandleUpdateAnswer(answer.updateStatus, answer.appVersion, answer.updateInfo, false);
                     });
 
                     // 更新exchange的报警状态
@@ -314,8 +314,8 @@ namespace QuataVik
                         // 刷新所有文件夹
                         Globals.ThisAddIn.SDKAdapter.RefreshAllFolder(UserName, answer =>
                         {
-                            var weakThisL3 = weakThis.Target as DataModel;
-                            if (weakThisL3 == null)
+                            var strongThisL2 = weakThis.Target as DataModel;
+                            if (strongThisL2 == null)
                             {
                                 return;
                             }
@@ -471,8 +471,8 @@ namespace QuataVik
              Globals.ThisAddIn.SDKAdapter.UnsubscribeUserSessionExpiredNotify(_userSessionExpiredSubId);
              Globals.ThisAddIn.SDKAdapter.SubscribeUserSessionExpiredNotify(UserName, answer =>
              {
-                 var weakThisL2 = weakThis.Target as DataModel;
-                 if (weakThisL2 == null)
+                 var strongThisL2 = weakThis.Target as DataModel;
+                 if (strongThisL2 == null)
                  {
                      return;
                  }
@@ -726,8 +726,8 @@ namespace QuataVik
                     // 该回调函数不在主线程，因为程序启动的时候GetAlterMailList会同步调用
                     _mainthreadControl.Invoke(new Action(() =>
                     {
-                        var weakThisL2 = weakThis.Target as DataModel;
-                        if (weakThisL2 == null)
+                        var strongThisL2 = weakThis.Target as DataModel;
+                        if (strongThisL2 == null)
                         {
                             return;
                         }

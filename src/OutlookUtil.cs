@@ -82,7 +82,7 @@ namespace QuataVik
                     {
                         if (explorer.ActiveInlineResponse is AppointmentItem)
                         {
-                            item = explorer.ActiveInlineResponse as AppointmentItem; ;
+                            item = explorer.ActiveInlineResponse as AppointmentItem;
                         }
                     }
                 }
@@ -116,7 +116,7 @@ namespace QuataVik
                         // Returns a contact only when the inline item is a ContactItem.
                         if (explorer.ActiveInlineResponse is ContactItem)
                         {
-                            item = explorer.ActiveInlineResponse as ContactItem; ;
+                            item = explorer.ActiveInlineResponse as ContactItem;
                         }
                     }
                 }
@@ -441,7 +441,7 @@ namespace QuataVik
                 }
                 // Reading FullName probes whether the COM object is still alive; the value itself
                 // is unused.
-                var entryId = item.FullName;
+                var fullName = item.FullName;
                 return false;
             }
             catch (Exception e)
@@ -573,15 +573,15 @@ namespace QuataVik
 
                     // A plain ICS event opens directly as an AppointmentItem rather than a
                     // MeetingItem, so both shapes are checked for every path.
-                    AppointmentItem appointmentItem1 = item as AppointmentItem;
-                    if (appointmentItem1 != null)
+                    AppointmentItem plainAppointmentItem = item as AppointmentItem;
+                    if (plainAppointmentItem != null)
                     {
                         if (removeWhenSuccess)
                         {
                             File.Delete(icsPath);
                         }
 
-                        result = appointmentItem1;
+                        result = plainAppointmentItem;
                     }
                 }
 

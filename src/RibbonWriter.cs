@@ -52,8 +52,8 @@ namespace QuataVik
                 WeakReference weakThis = new WeakReference(this);
                 Globals.ThisAddIn.GlobalData.GetAlterMailList(delegate(AlterMailListAnswer answer)
                 {
-                    RibbonWriter form = weakThis.Target as RibbonWriter;
-                    if (form == null)
+                    RibbonWriter ribbon = weakThis.Target as RibbonWriter;
+                    if (ribbon == null)
                     {
                         return;
                     }
@@ -71,7 +71,7 @@ namespace QuataVik
                         }
                         // The drop-down is shown only when at least one alternate address came
                         // back; an empty or null list leaves both controls hidden, as set above.
-                        alterMailListlabel.Visible = (_alterMailList.Count == 0 ? false : true);
+                        alterMailListlabel.Visible = _alterMailList.Count != 0;
                         if (alterMailListlabel.Visible)
                         {
                             alterMailListDropDown.Visible = true;

@@ -15,18 +15,18 @@ namespace QuataVik
         /// </summary>
         public bool Lock(string name)
         {
-            bool is_exit = true;
+            bool exists = true;
             try {
                 _mutex = Mutex.OpenExisting(name);
             } catch(WaitHandleCannotBeOpenedException e) {
-                is_exit = false;
+                exists = false;
             } catch(UnauthorizedAccessException e) {
                 return false;
             }
 
             // An existing mutex means another instance holds the name; the opened handle served
             // only for this check.
-            if (is_exit) {
+            if (exists) {
                 _mutex.Dispose();
                 _mutex = null;
 
