@@ -11,9 +11,9 @@ namespace QuataVik
     /// Typed key/value entry for contact fields beyond the main ones, tagged with the rid of its
     /// owner.
     /// </summary>
-    public class BadKeyValue
+    public class BLKeyValue
     {
-        public BadKeyValue(BLKeyValueFlag f, string k, string v, ulong rid)
+        public BLKeyValue(BLKeyValueFlag f, string k, string v, ulong rid)
         {
             flag = f;
             key = k;
@@ -23,7 +23,7 @@ namespace QuataVik
         /// <summary>
         /// Parameterless constructor so serializers can create the object.
         /// </summary>
-        public BadKeyValue()
+        public BLKeyValue()
         {
 
         }
@@ -37,7 +37,7 @@ namespace QuataVik
         /// Equal when flag, key and value match; belongToRID is not compared, so entries of
         /// different contacts can be equal.
         /// </summary>
-        public bool Compare(BadKeyValue otherKV)
+        public bool Compare(BLKeyValue otherKV)
         {
             // Same reference counts as equal without comparing fields.
             if (this == otherKV)
@@ -82,7 +82,7 @@ namespace QuataVik
         /// <summary>
         /// Extra fields; null when the contact came without them.
         /// </summary>
-        public List<BadKeyValue> externs { get; set; }
+        public List<BLKeyValue> externs { get; set; }
 
         public Contact()
         {
@@ -130,7 +130,7 @@ namespace QuataVik
                 // Counts "mobile" entries in list order to spread them over Outlook phone slots.
                 int mobileIndex = 0;
                 // A contact without extra fields writes none.
-                foreach (BadKeyValue kv in externs ?? new List<BadKeyValue>())
+                foreach (BLKeyValue kv in externs ?? new List<BLKeyValue>())
                 {
                     switch (kv.flag)
                     {
@@ -361,74 +361,74 @@ namespace QuataVik
                 this.outerId = SyncUtil.GetOutlookNativeItemClientId(item);
 
                 //externs
-                List<BadKeyValue> entries = new List<BadKeyValue>();
+                List<BLKeyValue> entries = new List<BLKeyValue>();
 
                 if (!string.IsNullOrEmpty(item.Email2Address))
                 {
                     // Each entry is tagged with the current rid, so rid should be set before this
                     // is called.
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagEmail, "workEmail", item.Email2Address, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagEmail, "workEmail", item.Email2Address, rid));
                 }
                 if (!string.IsNullOrEmpty(item.Email3Address))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagEmail, "backupEmail", item.Email3Address, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagEmail, "backupEmail", item.Email3Address, rid));
                 }
 
                 // These eight slots are read in the same order CopyToOutlook writes them, so a
                 // round trip keeps mobile positions.
                 if (!string.IsNullOrEmpty(item.Business2TelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.Business2TelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.Business2TelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.Home2TelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.Home2TelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.Home2TelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.HomeFaxNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.HomeFaxNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.HomeFaxNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.AssistantTelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.AssistantTelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.AssistantTelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.CarTelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.CarTelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.CarTelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.CompanyMainTelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.CompanyMainTelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.CompanyMainTelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.RadioTelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.RadioTelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.RadioTelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.PagerNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.PagerNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "mobile", item.PagerNumber, rid));
                 }
 
                 if (!string.IsNullOrEmpty(item.HomeTelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "homePhone", item.HomeTelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "homePhone", item.HomeTelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.BusinessTelephoneNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "workPhone", item.BusinessTelephoneNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "workPhone", item.BusinessTelephoneNumber, rid));
                 }
                 if (!string.IsNullOrEmpty(item.BusinessFaxNumber))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "bussinessFax", item.BusinessFaxNumber, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagPhone, "bussinessFax", item.BusinessFaxNumber, rid));
                 }
 
                 if (!string.IsNullOrEmpty(item.HomeAddress))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagAddress, "homeAddress", item.HomeAddress, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagAddress, "homeAddress", item.HomeAddress, rid));
                 }
                 if (!string.IsNullOrEmpty(item.BusinessAddress))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagAddress, "bussinessAddress", item.BusinessAddress, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagAddress, "bussinessAddress", item.BusinessAddress, rid));
                 }
 
                 // Outlook reports unset dates with a placeholder value; these three values are
@@ -437,37 +437,37 @@ namespace QuataVik
                 {
                     // Dates are stored as yyyy-MM-dd, e.g. 1990-03-07, which CopyToOutlook parses
                     // back with TryParse.
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagDate, "birthday", 
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagDate, "birthday", 
                         string.Format("{0:0000}-{1:00}-{2:00}", item.Birthday.Year, item.Birthday.Month, item.Birthday.Day), rid));
                 }
                 if ((item.Anniversary != DateTime.MinValue) && (item.Anniversary != DateTime.MaxValue) && (item.Anniversary != new DateTime(4501, 1, 1)))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagDate, "anniversary",
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagDate, "anniversary",
                         string.Format("{0:0000}-{1:00}-{2:00}", item.Anniversary.Year, item.Anniversary.Month, item.Anniversary.Day), rid));
                 }
 
                 if (!string.IsNullOrEmpty(item.CompanyName))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagWork, "companyName", item.CompanyName, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagWork, "companyName", item.CompanyName, rid));
                 }
                 if (!string.IsNullOrEmpty(item.Department))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagWork, "department", item.Department, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagWork, "department", item.Department, rid));
                 }
                 if (!string.IsNullOrEmpty(item.JobTitle))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagWork, "title", item.JobTitle, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagWork, "title", item.JobTitle, rid));
                 }
 
                 if (!string.IsNullOrEmpty(item.IMAddress))
                 {
                     // Written with key "imQQ"; CopyToOutlook ignores the key for IM entries.
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagIM, "imQQ", item.IMAddress, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagIM, "imQQ", item.IMAddress, rid));
                 }
 
                 if (!string.IsNullOrEmpty(item.PersonalHomePage))
                 {
-                    entries.Add(new BadKeyValue(BLKeyValueFlag.BLKeyValueFlagHome, "homepage", item.PersonalHomePage, rid));
+                    entries.Add(new BLKeyValue(BLKeyValueFlag.BLKeyValueFlagHome, "homepage", item.PersonalHomePage, rid));
                 }
 
                 this.externs = entries;
